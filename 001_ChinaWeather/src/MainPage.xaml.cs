@@ -39,7 +39,7 @@ namespace ChinaWeather
         /// </summary>
         int tileflag = 0;
 
-        public static string AgentName = "BaicaiRefreshTile";
+        public static string AgentName = "CalmebexRefreshTile";
 
         public PeriodicTask _tskPeriodic = null;
 
