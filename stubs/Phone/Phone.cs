@@ -51,21 +51,26 @@ namespace Phone
         public string Execute(string line)
         {
             string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            string text = words.ElementAtOrDefault(1);
             PhoneApplicationPage page = Navigation.Page;
             switch (words.FirstOrDefault())
             {
                 case "tap":
                     var item = page.ApplicationBar?.Buttons.Cast<ApplicationBarMenuItem>().Concat(page.ApplicationBar.MenuItems.Cast<ApplicationBarMenuItem>())
-                        .FirstOrDefault(b => b.Text == words[1]);
+                        .FirstOrDefault(b => b.Text == text);
+                    Button button = Find<Button>(page, b => (b.Content as string) == text);
+                    if (item == null && button == null) return "nothing to tap: " + text;
                     if (item != null) item.RaiseClick();
-                    else Find<Button>(page, b => (b.Content as string) == words[1]).RaiseClick();
+                    else button.RaiseClick();
                     break;
                 case "pick":
-                    ListPicker picker = Find<ListPicker>(page, p => (p.Header as string) == words[1]);
+                    ListPicker picker = Find<ListPicker>(page, p => (p.Header as string) == text);
+                    if (picker == null || !picker.Items.Contains(words.ElementAtOrDefault(2))) return "nothing to pick: " + line;
                     picker.SelectedIndex = picker.Items.IndexOf(words[2]);
                     break;
                 case "toggle":
-                    ToggleSwitch toggle = Find<ToggleSwitch>(page, s => (s.Header as string) == words[1]);
+                    ToggleSwitch toggle = Find<ToggleSwitch>(page, s => (s.Header as string) == text);
+                    if (toggle == null) return "nothing to toggle: " + text;
                     toggle.IsChecked = toggle.IsChecked != true;
                     break;
                 case "back":
