@@ -40,7 +40,8 @@ namespace ChinaWeather
         {
             IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
             string pic = SelectPicUri.GetPicUri("");
-            if (!settings.Contains("tq"))
+            bool added = !settings.Contains("tq");
+            if (added)
             {
                 // 标题“请设置城市”是主页面判断还没有设置城市的提示
                 settings["tq"] = new Weather
@@ -54,9 +55,13 @@ namespace ChinaWeather
                 if (!settings.Contains(day))
                 {
                     settings[day] = new Future { Uri = pic, Info = "" };
+                    added = true;
                 }
             }
-            settings.Save();
+            if (added)
+            {
+                settings.Save();
+            }
             return settings[key];
         }
     }

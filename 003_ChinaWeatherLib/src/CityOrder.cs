@@ -48,15 +48,18 @@ namespace ChinaWeatherLib
 
         private static int[] Find(string city)
         {
-            for (int k = 0; k < Count.Length; k++)
+            int i = Array.IndexOf(CityToUrl.CityName, city);
+            if (i < 0)
             {
-                int i = Array.IndexOf(CityToUrl.CityName, city, Start(k), Count[k]);
-                if (i >= 0)
-                {
-                    return new int[] { k, i - Start(k) };
-                }
+                return new int[] { 0, 0 };
             }
-            return new int[] { 0, 0 };
+            int k = 0;
+            while (i >= Count[k])
+            {
+                i -= Count[k];
+                k++;
+            }
+            return new int[] { k, i };
         }
     }
 }
