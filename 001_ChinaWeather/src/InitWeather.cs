@@ -10,7 +10,10 @@ namespace ChinaWeather
     {
         public static Weather GetWeather()
         {
-            return Get("tq") as Weather;
+            // 新选的城市只存了标题，第一次更新失败时还没有图标，先用默认图标
+            Weather weather = Get("tq") as Weather;
+            weather.Uri = weather.Uri ?? SelectPicUri.GetPicUri("");
+            return weather;
         }
 
         public static Future GetFuture0()

@@ -80,6 +80,7 @@ namespace ChinaWeather.Tests
             Phone.Phone phone = Device.FirstLaunch();
             phone.Run("pick 省份 上海");
             Assert.Contains("数据解析错误。", phone.Run("tap 确定"));
+            Assert.Contains("allinone.mainInfo1.textBlock1: 上海", Device.Launch().Screen());
         }
 
         [Fact]
