@@ -29,8 +29,6 @@ namespace WeatherService
 
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
-        public void Stop() => listener.Stop();
-
         async Task Serve()
         {
             while (true)
@@ -59,7 +57,7 @@ namespace WeatherService
         }
 
         /// <summary>The city (GB2312 text) and day the query asks for, as Profiles/Weather elements.</summary>
-        public XElement Forecast(string target)
+        XElement Forecast(string target)
         {
             var query = HttpUtility.ParseQueryString(target.Substring(target.IndexOf('?') + 1), Encoding.GetEncoding("GB2312"));
             XElement day = data.Elements("Weather").FirstOrDefault(w => (string)w.Attribute("city") == query["city"] && (string)w.Attribute("day") == query["day"]);

@@ -1,10 +1,7 @@
 using System;
-using System.IO;
 using System.IO.IsolatedStorage;
-using System.Linq;
 using ChinaWeatherAgent;
 using ChinaWeatherLib;
-using Microsoft.Phone.Scheduler;
 using Xunit;
 
 namespace ChinaWeather.Tests
