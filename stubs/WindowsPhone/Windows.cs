@@ -197,13 +197,18 @@ namespace System.Windows
 namespace System.Windows.Threading
 {
     /// <summary>One UI thread: BeginInvoke queues work that the phone runs.</summary>
-    public class Dispatcher
+    public class Dispatcher : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
     {
         static readonly ConcurrentQueue<Action> Queue = new ConcurrentQueue<Action>();
 
+        // Web requests sent and not yet answered, whose callbacks may still queue work.
+        static int requests;
+
+        static Dispatcher() => DiagnosticListener.AllListeners.Subscribe(new Dispatcher());
+
         public void BeginInvoke(Action a) => Queue.Enqueue(a);
 
-        /// <summary>Runs the queued work until none has come for the given time.</summary>
+        /// <summary>Runs the queued work until none has come, and no web request was out, for the given time.</summary>
         internal static void Run(TimeSpan idle)
         {
             Stopwatch quiet = Stopwatch.StartNew();
@@ -214,9 +219,29 @@ namespace System.Windows.Threading
                     work();
                     quiet.Restart();
                 }
-                else Thread.Sleep(10);
+                else
+                {
+                    if (Volatile.Read(ref requests) > 0) quiet.Restart();
+                    Thread.Sleep(10);
+                }
             }
         }
+
+        void IObserver<DiagnosticListener>.OnNext(DiagnosticListener listener)
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+        }
+
+        void IObserver<KeyValuePair<string, object>>.OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref requests);
+            if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref requests);
+        }
+
+        void IObserver<DiagnosticListener>.OnCompleted() { }
+        void IObserver<DiagnosticListener>.OnError(Exception error) { }
+        void IObserver<KeyValuePair<string, object>>.OnCompleted() { }
+        void IObserver<KeyValuePair<string, object>>.OnError(Exception error) { }
 
         internal static void Clear() => Queue.Clear();
     }
