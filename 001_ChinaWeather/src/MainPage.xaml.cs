@@ -380,10 +380,13 @@ namespace ChinaWeather
                 Future future0 = new Future();
                 try
                 {
-                    System.IO.Stream stream = state.AsyncResponse.GetResponseStream();
-                    XElement weatherData = XElement.Load(stream);
+                    XElement weatherData;
+                    using (System.IO.Stream stream = state.AsyncResponse.GetResponseStream())
+                    {
+                        weatherData = XElement.Load(stream);
+                    }
                     // Only the first Weather element is read. If there is none, First throws
-                    // InvalidOperationException, which neither catch clause handles.
+                    // InvalidOperationException, which is reported as a parse error.
                     var now = weatherData.Descendants("Weather").First();
                     weather.Title = (string)now.Element("city");
                     weather.Date = (string)now.Element("savedate_weather");
@@ -399,7 +402,7 @@ namespace ChinaWeather
                     weather.Live = String.Format("生活建议：" + "\n    " + (string)now.Element("gm_s") + (string)now.Element("ssd_s"));
                     future0.Info = String.Format(weather.Info + "\n" + (string)now.Element("temperature2") + "~" + (string)now.Element("temperature1") + "℃");
                     future0.Uri = weather.Uri;
-                    // The explicit int conversions throw FormatException on a non-numeric
+                    // The explicit int conversions throw on a missing or non-numeric
                     // temperature, which is reported as a parse error.
                     future0.Top = (int)now.Element("temperature1");
                     future0.Low = (int)now.Element("temperature2");
@@ -432,7 +435,7 @@ namespace ChinaWeather
 
                     });
                 }
-                catch (System.FormatException)
+                catch (Exception)
                 {
                     Dispatcher.BeginInvoke(delegate()
                     {
@@ -550,8 +553,11 @@ namespace ChinaWeather
                 Future future = new Future();
                 try
                 {
-                    System.IO.Stream stream = state.AsyncResponse.GetResponseStream();
-                    XElement weatherData = XElement.Load(stream);
+                    XElement weatherData;
+                    using (System.IO.Stream stream = state.AsyncResponse.GetResponseStream())
+                    {
+                        weatherData = XElement.Load(stream);
+                    }
                     var now = weatherData.Descendants("Weather").First();
                     future.Uri = SelectPicUri.GetPicUri((string)now.Element("status1"));
                     future.Info = String.Format((string)now.Element("status1") + "\n" + (string)now.Element("temperature2") + "~" + (string)now.Element("temperature1") + "℃");
@@ -566,7 +572,7 @@ namespace ChinaWeather
                         InitFuture1();
                     });
                 }
-                catch (System.FormatException)
+                catch (Exception)
                 {
                     Dispatcher.BeginInvoke(delegate()
                     {
@@ -613,8 +619,11 @@ namespace ChinaWeather
                 Future future = new Future();
                 try
                 {
-                    System.IO.Stream stream = state.AsyncResponse.GetResponseStream();
-                    XElement weatherData = XElement.Load(stream);
+                    XElement weatherData;
+                    using (System.IO.Stream stream = state.AsyncResponse.GetResponseStream())
+                    {
+                        weatherData = XElement.Load(stream);
+                    }
                     var now = weatherData.Descendants("Weather").First();
                     future.Uri = SelectPicUri.GetPicUri((string)now.Element("status1"));
                     future.Info = String.Format((string)now.Element("status1") + "\n" + (string)now.Element("temperature2") + "~" + (string)now.Element("temperature1") + "℃");
@@ -629,7 +638,7 @@ namespace ChinaWeather
                         InitFuture2();
                     });
                 }
-                catch (System.FormatException)
+                catch (Exception)
                 {
                     Dispatcher.BeginInvoke(delegate()
                     {
@@ -676,8 +685,11 @@ namespace ChinaWeather
                 Future future = new Future();
                 try
                 {
-                    System.IO.Stream stream = state.AsyncResponse.GetResponseStream();
-                    XElement weatherData = XElement.Load(stream);
+                    XElement weatherData;
+                    using (System.IO.Stream stream = state.AsyncResponse.GetResponseStream())
+                    {
+                        weatherData = XElement.Load(stream);
+                    }
                     var now = weatherData.Descendants("Weather").First();
                     future.Uri = SelectPicUri.GetPicUri((string)now.Element("status1"));
                     future.Info = String.Format((string)now.Element("status1") + "\n" + (string)now.Element("temperature2") + "~" + (string)now.Element("temperature1") + "℃");
@@ -692,7 +704,7 @@ namespace ChinaWeather
                         InitFuture3();
                     });
                 }
-                catch (System.FormatException)
+                catch (Exception)
                 {
                     Dispatcher.BeginInvoke(delegate()
                     {

@@ -77,7 +77,13 @@ namespace ChinaWeather.Tests
             Phone.Phone phone = Device.FirstLaunch();
             phone.Run("pick 省份 上海");
             Assert.Contains("数据解析错误。", phone.Run("tap 确定"));
-            Assert.Contains("allinone.mainInfo1.textBlock1: 上海", Device.Launch().Screen());
+            phone = Device.Launch();
+            Assert.Contains("allinone.mainInfo1.textBlock1: 上海", phone.Screen());
+
+            // The service holds no forecast for 天津: an answer with no Weather element.
+            phone.Run("tap 城市");
+            phone.Run("pick 省份 天津");
+            Assert.Contains("数据解析错误。", phone.Run("tap 确定"));
         }
 
         [Fact]
