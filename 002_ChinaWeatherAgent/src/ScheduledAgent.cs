@@ -56,13 +56,16 @@ namespace ChinaWeatherAgent
             if (task.Name == AgentName)
             {
                 Weather modle = new Weather();
-                // Throws if the "tq" key was never saved; a value that is not a Weather gives null
-                // and fails on the next line.
-                modle = IsolatedStorageSettings.ApplicationSettings[tq] as Weather;
+                // With no "tq" saved yet, or no forecast fetched for the chosen city, there is no
+                // date, which counts as stale.
+                if (IsolatedStorageSettings.ApplicationSettings.Contains(tq))
+                {
+                    modle = IsolatedStorageSettings.ApplicationSettings[tq] as Weather;
+                }
 
                 // The saved date must be in "yyyy-MM-dd" form to match; any other format counts as
                 // stale and retitles the tile every run.
-                if (!(modle.Date.Equals(DateTime.Now.ToString("yyyy-MM-dd"))))
+                if (modle == null || !(DateTime.Now.ToString("yyyy-MM-dd").Equals(modle.Date)))
                 {
                     // Only the tile whose navigation URI carries "DefaultTitle=Tile" is changed;
                     // if none is pinned, nothing happens.

@@ -59,6 +59,12 @@ namespace ChinaWeather.Tests
             weather.Date = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
             IsolatedStorageSettings.ApplicationSettings.Save();
             Assert.Contains("title: 信息过期请更新", Tile(phone.Run("agent")));
+
+            // A new city whose fetch failed has no date yet.
+            phone.Run("tap 城市");
+            phone.Run("pick 省份 上海");
+            phone.Run("tap 确定");
+            Assert.Contains("title: 信息过期请更新", Tile(phone.Run("agent")));
         }
 
         [Fact]
