@@ -44,7 +44,10 @@ namespace ChinaWeather
 
                 if (IsTaskStart() == true)
                 {
+                    // 只显示代理已开启，不重新添加代理
+                    this.AgentSwitch.Checked -= AgentSwitch_Checked;
                     this.AgentSwitch.IsChecked = true;//代理是否开启
+                    this.AgentSwitch.Checked += AgentSwitch_Checked;
                 }
             }
         }
@@ -93,10 +96,19 @@ namespace ChinaWeather
             // Create the task
             if (!this.IsTaskStart())//原始变量没有，还没有启动代理
             {
-                // 添加代理到用户码头
-                ScheduledActionService.Add(this._tskPeriodic);
-                // Asks the system to run the agent once after 21600 seconds, that is 6 hours.
-                ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds(21600));
+                try
+                {
+                    // 添加代理到用户码头
+                    ScheduledActionService.Add(this._tskPeriodic);
+                    // Asks the system to run the agent once after 21600 seconds, that is 6 hours.
+                    ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds(21600));
+                }
+                catch (InvalidOperationException)
+                {
+                    // 用户在设置中关闭了本应用的后台任务，或后台代理已达上限
+                    MessageBox.Show("无法开启后台更新，请在设置的后台任务中允许本应用。");
+                    this.AgentSwitch.IsChecked = false;
+                }
 
             }
         }

@@ -55,6 +55,8 @@ namespace ChinaWeather
             if (NavigationService.CanGoBack)
             {
                 NavigationService.GoBack();
+                // 已经返回，取消系统默认的返回
+                e.Cancel = true;
             }
         }
 
@@ -481,8 +483,9 @@ namespace ChinaWeather
                 Future future = new Future();
                 future = IsolatedStorageSettings.ApplicationSettings[day0] as Future;
             
-                // Nothing is pinned while no city has been fetched.
-                if (!weather.Title.Equals("请设置城市"))
+                // Nothing is pinned while no city has been fetched; a newly chosen city whose
+                // fetch failed has no icon address yet.
+                if (!weather.Title.Equals("请设置城市") && weather.NetUri != null)
                 {
                     StandardTileData data = new StandardTileData
                     {
@@ -739,9 +742,17 @@ namespace ChinaWeather
 
                 if (!IsTaskStart())
                 {
-                    ScheduledActionService.Add(_tskPeriodic);
-                    // 21600 seconds is 6 hours before the agent is first launched.
-                    ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds(21600));
+                    try
+                    {
+                        ScheduledActionService.Add(_tskPeriodic);
+                        // 21600 seconds is 6 hours before the agent is first launched.
+                        ScheduledActionService.LaunchForTest(AgentName, TimeSpan.FromSeconds(21600));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // 用户在设置中关闭了本应用的后台任务，或后台代理已达上限
+                        MessageBox.Show("无法开启后台更新，请在设置的后台任务中允许本应用。");
+                    }
                 }
         }
 

@@ -35,6 +35,7 @@ namespace Phone
             Dispatcher.Clear();
             ShellTile.Reset();
             ScheduledActionService.Actions.Clear();
+            ScheduledActionService.Disabled = false;
             IsolatedStorageSettings.Reload();
             manifest = XDocument.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Properties", "WMAppManifest.xml")).Root;
             new ChinaWeather.App();

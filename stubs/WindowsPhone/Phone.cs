@@ -199,8 +199,12 @@ namespace Microsoft.Phone.Scheduler
     {
         internal static readonly List<ScheduledAction> Actions = new List<ScheduledAction>();
 
+        /// <summary>The user has turned the app's background tasks off in the phone's settings: Add refuses.</summary>
+        public static bool Disabled { get; set; }
+
         public static void Add(ScheduledAction action)
         {
+            if (Disabled) throw new InvalidOperationException("Background tasks are turned off for this app.");
             if (Find(action.Name) != null) throw new InvalidOperationException(action.Name + " is already scheduled.");
             action.IsScheduled = true;
             Actions.Add(action);

@@ -40,6 +40,22 @@ namespace ChinaWeather.Tests
             phone.Run("tap 取消");
             Assert.Null(Tile(phone.Run("tap 固定", "ok")));
 
+            // A new city whose fetch failed is not pinned either.
+            phone = Device.Beijing();
+            phone.Run("tap 城市");
+            phone.Run("pick 省份 上海");
+            phone.Run("tap 确定");
+            Assert.Null(Tile(phone.Run("tap 固定", "ok")));
+
+            // Background tasks turned off in the phone's settings: the tile is pinned without the agent.
+            phone.Run("tap 城市");
+            phone.Run("pick 省份 北京");
+            phone.Run("tap 确定");
+            ScheduledActionService.Disabled = true;
+            string screen = phone.Run("tap 固定", "ok");
+            Assert.Contains("无法开启后台更新", screen);
+            Assert.NotNull(Tile(screen));
+
             phone = Device.Beijing();
             phone.Run("tap 帮助");
             phone.Run("toggle 后台更新瓷砖");
@@ -74,6 +90,12 @@ namespace ChinaWeather.Tests
             string screen = phone.Run("tap 帮助");
             Assert.Contains("==== Help", screen);
             Assert.Contains("[switch 后台更新瓷砖] off", screen);
+
+            ScheduledActionService.Disabled = true;
+            screen = phone.Run("toggle 后台更新瓷砖");
+            Assert.Contains("无法开启后台更新", screen);
+            Assert.Contains("[switch 后台更新瓷砖] off", screen);
+            ScheduledActionService.Disabled = false;
 
             phone.Run("toggle 后台更新瓷砖");
             ScheduledTask task = (ScheduledTask)ScheduledActionService.Find("CalmebexRefreshTile");
